@@ -6,8 +6,11 @@ using Foundation;
 namespace MsgViewer
 {
 	
+	public enum NodeType { FOLDER = 1, FILE = 2 }
+
 	public class Node : NSObject
 	{
+		public enum checkS { CHECKED = 1, HALFCHECKED = 2 }
 		public Node Parent;
         public string Name { get; set; }
 		public string FullName { get; set; }
@@ -33,6 +36,14 @@ namespace MsgViewer
         }
 
 
+
+        public Node (string fldname, string FullAddr) : this (fldname, FullAddr, "", (int)NodeType.FOLDER, 0)
+		{
+		}
+
+        public Node (string fldname, string FullAddr, string rootName, Int32 flag) : this (fldname, FullAddr, rootName, flag, 0)
+		{
+		}
 
         public Node (string fldname, string FullAddr, string rootName, Int32 flag, int CheckFlag)
 		{

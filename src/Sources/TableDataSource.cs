@@ -141,7 +141,7 @@ namespace MsgViewer
 		{
 			try{
 				if (oldDescriptors.Length > 0) {
-					Sort (oldDescriptors [0].Key, oldDescriptors [0].Ascending);
+					Sort (tableView.SortDescriptors [0].Key, tableView.SortDescriptors [0].Ascending);
 				} else {
 					var abc = tableView.SortDescriptors;
 					Sort (abc [0].Key, abc [0].Ascending);

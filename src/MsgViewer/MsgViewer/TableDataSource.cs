@@ -8,7 +8,7 @@ namespace MsgViewer
     /// </summary>
     public class TableDataSourceS : NSTableViewDataSource
     {
-        public List<TableS> TableList = new List<TableS>();
+        public List<Table> TableList = new List<Table>();
 
         public TableDataSourceS()
         {
