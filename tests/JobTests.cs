@@ -117,8 +117,9 @@ public class JobTests : IDisposable
 		var big = Write ("big.mbox", string.Concat (Enumerable.Range (0, 40000).Select (i => PlainMessage.Replace ("Apple pie", "Message " + i))));
 		var output = Run ("", $"AddFileClick:\n{big}\nTreeOutlineViewClick: 1\n", "StopButtonClick:\n1\nwait\nshow\n").Output;
 		Assert.Contains ("NSAlert (Informational) Stop: Are you sure, you want to stop the operation? [1 Yes, 2 No]", output);
-		var loaded = int.Parse (Regex.Match (output, "Items: (\\d+) / 40000").Groups [1].Value);
-		Assert.InRange (loaded, 1, 39999);
+		var rows = Regex.Matches (output, "row \\d+: - \\|").Count;
+		Assert.InRange (rows, 1, 39999);
+		Assert.Contains ($"FooterLabelText: StringValue=\"Items: {rows} / ", output);
 		Assert.Contains ("StopButton: Title=\"Stop\", Enabled=False", output);
 	}
 
