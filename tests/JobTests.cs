@@ -176,6 +176,14 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
+	public void Help_and_website_hand_their_addresses_to_the_system ()
+	{
+		Run ("HelpClick:\nTalsaTixClick:\n");
+		Assert.Contains ("start process 'https://www.talsatix.example/mbox/converter/'", ErrorLog);
+		Assert.Contains ("start process 'https://www.talsatix.example'", ErrorLog);
+	}
+
+	[Fact]
 	public void About_shows_the_product_and_its_links_and_ok_closes_it ()
 	{
 		var output = Run ("menu About TalsaTix MBOX Viewer\nshow\nAboutBoxURL1:\nOkButtonClick:\nshow\n").Output;

@@ -251,7 +251,7 @@ namespace AppKit
 			NSObject made = null;
 			if (Views.TryGetValue (element.Name.LocalName, out var type)) {
 				made = objects [(string)element.Attribute ("id")] = Create (element, type);
-				var title = (string)element.Attribute ("title") ?? (string)element.Attribute ("label")
+				var title = (string)element.Attribute ("title")
 					?? (string)element.Elements ().FirstOrDefault (e => e.Name.LocalName.EndsWith ("Cell"))?.Attribute ("title");
 				var sort = element.Elements ("sortDescriptor").FirstOrDefault ();
 				switch (made) {
