@@ -363,7 +363,7 @@ namespace AppKit
 		// Takes the chosen paths from the next input line, separated by |; an empty line cancels.
 		public nint RunModal ()
 		{
-			Console.WriteLine ($"NSOpenPanel: paths separated by | ({(CanChooseFiles ? "files" : "")}{(CanChooseDirectories ? " folders" : "")})");
+			Console.WriteLine ($"NSOpenPanel: paths separated by |{(CanChooseFiles ? " (files)" : "")}{(CanChooseDirectories ? " (folders)" : "")}");
 			var answer = NSApplication.ReadAnswer ();
 			if (string.IsNullOrEmpty (answer))
 				return (nint)NSModalResponse.Cancel;
