@@ -322,6 +322,13 @@ namespace AppKit
 			rows = null;
 		}
 
+		// The view the delegate gives for that row, and its checkbox if it has one.
+		internal (NSTableCellView Cell, NSButton Checkbox) RowView (int row)
+		{
+			var cell = Delegate?.GetView (this, Columns [0], Rows [row].Item) as NSTableCellView;
+			return (cell, cell?.Subviews.OfType<NSButton> ().FirstOrDefault ());
+		}
+
 		public NSObject ItemAtRow (nint row) => row >= 0 && row < Rows.Count ? Rows [(int)row].Item : null;
 	}
 

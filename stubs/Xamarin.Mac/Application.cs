@@ -387,9 +387,7 @@ namespace AppKit
 			case "":
 				break;
 			case "check":
-				var outline = Views<NSOutlineView> ().First ();
-				var cell = outline.Delegate.GetView (outline, outline.Columns [0], outline.Rows [int.Parse (argument)].Item);
-				var checkbox = cell.Subviews.OfType<NSButton> ().FirstOrDefault ();
+				var checkbox = Views<NSOutlineView> ().First ().RowView (int.Parse (argument)).Checkbox;
 				if (checkbox == null)
 					Console.WriteLine ($"row {argument} has no checkbox");
 				checkbox?.Click ();
@@ -459,9 +457,8 @@ namespace AppKit
 					Console.WriteLine ($"  {outlet.Name}: {string.Join (", ", view.Describe ())}");
 					if (view is NSOutlineView outline) {
 						for (var row = 0; row < outline.Rows.Count; row++) {
-							var (item, depth) = outline.Rows [row];
-							var cell = outline.Delegate?.GetView (outline, outline.Columns [0], item) as NSTableCellView;
-							var checkbox = cell?.Subviews.OfType<NSButton> ().FirstOrDefault ();
+							var depth = outline.Rows [row].Depth;
+							var (cell, checkbox) = outline.RowView (row);
 							Console.WriteLine ($"    row {row}: depth {depth}, checkbox {checkbox?.State.ToString () ?? "none"}, {cell?.ImageView?.Image?.ToString () ?? "no icon"}, {cell?.TextField?.StringValue}");
 						}
 					} else if (view is NSTableView table) {
