@@ -104,7 +104,7 @@ namespace MsgViewer
             {
                 if (oldDescriptors.Length > 0)
                 {
-                    Sort(oldDescriptors[0].Key, oldDescriptors[0].Ascending);
+                    Sort(tableView.SortDescriptors[0].Key, tableView.SortDescriptors[0].Ascending);
                 }
                 else
                 {
