@@ -150,12 +150,14 @@ public class JobTests : IDisposable
 	{
 		Write ("folder/top.mbox", PlainMessage);
 		Write ("folder/sub/deep/inner.mbox", PlainMessage);
-		var show = Run ($"AddFolderClick:\n{home}/folder\nwait\nexpand 3\ncheck 3\nshow\n").Output;
+		var shows = Shows (Run ($"AddFolderClick:\n{home}/folder\nwait\nexpand 3\ncheck 3\nshow\ncheck 3\ncheck 3\nshow\n").Output);
 		Assert.Contains ("row 0: depth 0, checkbox Mixed, Root.png, Desktop\n" +
 			$"    row 1: depth 1, checkbox Mixed, Folder.png, {home}/folder\n" +
 			"    row 2: depth 2, checkbox none, File.png, top.mbox\n" +
 			"    row 3: depth 2, checkbox On, Folder.png, sub\n" +
-			"    row 4: depth 3, checkbox On, Folder.png, deep\n", show);
+			"    row 4: depth 3, checkbox On, Folder.png, deep\n", shows [0]);
+		Assert.Contains ("row 0: depth 0, checkbox Off, Root.png, Desktop\n" +
+			$"    row 1: depth 1, checkbox Off, Folder.png, {home}/folder\n", shows [1]);
 	}
 
 	[Fact]

@@ -151,12 +151,12 @@ namespace MsgViewer
 									nextState1 = 1;
 								} else {
 									NodeObj.State = 1;
-									nextState = 3;
+									nextState = 1;
 									nextState1 = 1;
 								}
 							} else {
 								NodeObj.State = 1;
-								nextState = 3;
+								nextState = 1;
 								nextState1 = 1;
 							}
 
