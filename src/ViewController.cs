@@ -607,7 +607,7 @@ namespace MsgViewer
                 for (i = 0; i < (szSubdirComponents - 1); i++)
                 {
                     found = 0;
-                    node = searchFolder(node, subdirComponents[i], ref found);
+                    node = node.leaf.FirstOrDefault(n => n.Name == subdirComponents[i]);
                     if (node == null)
                     {
                         found = 0;
@@ -693,7 +693,7 @@ namespace MsgViewer
                             FileInfo finfo = new FileInfo(file);
                             if (finfo.Length <= 0)
                                 continue;
-                            Node foundNode = nodeTree;
+                            Node foundNode = node1;
                             int foundLevel = 0;
                             int found = FindNode(ref foundNode, path, file, ref foundLevel);
                             Node node2 = firstNode;

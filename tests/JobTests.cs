@@ -92,12 +92,18 @@ public class JobTests : IDisposable
 		Write ("folder/sub/deep/inner.mbox", PlainMessage);
 		Write ("folder/sub/empty.mbox", "");
 		Write ("folder/sub/notes.txt", PlainMessage);
-		var show = Run ($"AddFolderClick:\n{home}/folder\nwait\nexpand 3\nexpand 4\nshow\n").Output;
+		Write ("second/sub/two.mbox", PlainMessage);
+		Write ("second/sub/more/three.mbox", PlainMessage);
+		var show = Run ($"AddFolderClick:\n{home}/folder\nwait\nAddFolderClick:\n{home}/second\nwait\nexpand 3\nexpand 4\nexpand 7\nshow\n").Output;
 		Assert.Contains ($"row 1: depth 1, checkbox Off, Folder.png, {home}/folder\n" +
 			"    row 2: depth 2, checkbox none, File.png, top.mbox\n" +
 			"    row 3: depth 2, checkbox Off, Folder.png, sub\n" +
 			"    row 4: depth 3, checkbox Off, Folder.png, deep\n" +
-			"    row 5: depth 4, checkbox none, File.png, inner.mbox\n  WaitCursor", show);
+			"    row 5: depth 4, checkbox none, File.png, inner.mbox\n" +
+			$"    row 6: depth 1, checkbox Off, Folder.png, {home}/second\n" +
+			"    row 7: depth 2, checkbox Off, Folder.png, sub\n" +
+			"    row 8: depth 3, checkbox none, File.png, two.mbox\n" +
+			"    row 9: depth 3, checkbox Off, Folder.png, more\n  WaitCursor", show);
 	}
 
 	[Fact]

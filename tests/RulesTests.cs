@@ -140,17 +140,19 @@ public class ViewControllerRulesTests
 		Assert.Equal (1, found);
 		found = 0;
 		Assert.Null (controller.searchFolder (tree, "none", ref found));
-		var node = tree;
+		var node = top;
 		var level = 0;
 		Assert.Equal (1, controller.FindNode (ref node, "/root", "/root/sub/deep/x.mbox", ref level));
 		Assert.Same (deep, node);
 		Assert.Equal (2, level);
-		node = tree;
+		node = top;
 		Assert.Equal (1, controller.FindNode (ref node, "/root", "/root/sub/new/x.mbox", ref level));
 		Assert.Same (sub, node);
 		Assert.Equal (1, level);
-		node = tree;
+		node = top;
 		Assert.Equal (0, controller.FindNode (ref node, "/root", "/root/other/x.mbox", ref level));
+		node = top;
+		Assert.Equal (0, controller.FindNode (ref node, "/root", "/root/deep/x.mbox", ref level));
 	}
 
 	[Fact]
