@@ -987,6 +987,7 @@ namespace MsgViewer
 
         public void DisplayMsgInTable(object sender, DoWorkEventArgs arg)
         {
+            MboxrdStorageReader MboxIn = null;
             try
             {
                 string FileName = (string)arg.Argument;
@@ -1002,7 +1003,6 @@ namespace MsgViewer
                 }
                 curMsgCount = 0;               
                 mboxTotCount = 0;
-                MboxrdStorageReader MboxIn = null;
                 MailMessage msg = null;
                 try
                 {
@@ -1037,6 +1037,7 @@ namespace MsgViewer
                     if (msg != null)
                         msg.BodyEncoding = Encoding.UTF8;
                 }
+                MboxIn?.Dispose();
                 iTableTreadFlag = 0;
                 stopFlag = 0;
                 BeginInvokeOnMainThread(() => { UpdateTotCountFooterLabel(); });
@@ -1045,6 +1046,7 @@ namespace MsgViewer
             }
             catch (Exception e)
             {
+                MboxIn?.Dispose();
                 iTableTreadFlag = 0;
                 BeginInvokeOnMainThread(() => { HideProgressBar(); });
                 string log = $"{e} exception caught";

@@ -109,7 +109,10 @@ public class JobTests : IDisposable
 	[Fact]
 	public void Clicking_a_file_loads_its_messages_and_the_root_clears_them ()
 	{
-		var shows = Shows (Run ($"AddFileClick:\n{a}\nTreeOutlineViewClick: 1\nwait\nshow\nTreeOutlineViewClick: 0\nshow\n").Output);
+		var run = System.Threading.Tasks.Task.Run (() => Run ("", $"AddFileClick:\n{a}\nTreeOutlineViewClick: 1\nwait\n", "", "show\nTreeOutlineViewClick: 0\nshow\n"));
+		Thread.Sleep (3000);
+		using (new FileStream (a, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+		var shows = Shows (run.Result.Output);
 		Assert.Contains ("FooterLabelText: StringValue=\"Items: 2 / 2\"", shows [0]);
 		Assert.Contains ("row 0: Att.png | Alice Smith <alice@example.com> | Bob <bob@example.com> | Zebra report | 12/01/2026 10:00:00 | 12/01/2026 10:00:00\n" +
 			"    row 1: - | Dave <dave@example.com> | Erin <erin@example.com> | Apple pie | 12/02/2026 11:00:00 | 12/02/2026 11:00:00\n", shows [0]);
