@@ -1003,6 +1003,7 @@ namespace MsgViewer
                 }
                 curMsgCount = 0;               
                 mboxTotCount = 0;
+                List<Table> tableList = Constants.tableDataSourceObj.TableList;
                 MailMessage msg = null;
                 try
                 {
@@ -1027,7 +1028,8 @@ namespace MsgViewer
                     string hasAtt = "false";
                     if (outlookMessage.Attachments.Count > 0)
                         hasAtt = "true";
-                    Constants.tableDataSourceObj.TableList.Add(new Table(hasAtt, msg.From.ToString(), msg.To.ToString(), msg.Subject, msg.Date.ToString(), outlookMessage.DeliveryTime.ToString(), outlookMessage));
+                    Table row = new Table(hasAtt, msg.From.ToString(), msg.To.ToString(), msg.Subject, msg.Date.ToString(), outlookMessage.DeliveryTime.ToString(), outlookMessage);
+                    BeginInvokeOnMainThread(() => { tableList.Add(row); });
                     curMsgCount++;
 
                     BeginInvokeOnMainThread(() => { UpdateLodingCountFooterLabel(); });
@@ -1462,7 +1464,7 @@ namespace MsgViewer
                 if (rowIndex <= 0)
                 {
                     FooterLabelText.StringValue = " ";
-                    Constants.tableDataSourceObj.TableList.Clear();
+                    Constants.tableDataSourceObj.TableList = new List<Table>();
                     ResetMailDetails();
                     RPaneTable.ReloadData();
                     return;
@@ -1470,7 +1472,7 @@ namespace MsgViewer
                 Node item = (Node)(NSObject)TreeOutlineView.ItemAtRow(rowIndex);
                 curSelectedRowName = item.Name;
                 selectedTreeRowStr = item.FullName;
-                Constants.tableDataSourceObj.TableList.Clear();
+                Constants.tableDataSourceObj.TableList = new List<Table>();
                 ResetMailDetails();
                 RPaneTable.ReloadData();
                 FooterLabelText.StringValue = "Loading...";
