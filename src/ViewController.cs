@@ -1404,7 +1404,7 @@ namespace MsgViewer
                     }
                     else if (Constants.tableDataSourceObj.TableList[row].EightColumn.BodyType == BodyContentType.PlainText)
                     {
-                        var bodyHtmlStr = new NSString(Constants.tableDataSourceObj.TableList[row].EightColumn.Body, NSStringEncoding.UTF8);
+                        var bodyHtmlStr = new NSString("<pre style=\"white-space: pre-wrap\">" + System.Net.WebUtility.HtmlEncode(Constants.tableDataSourceObj.TableList[row].EightColumn.Body) + "</pre>", NSStringEncoding.UTF8);
                         var baseURL = new NSUrl("");
                         wkweb.LoadHtmlString(bodyHtmlStr, baseURL);
 

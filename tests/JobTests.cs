@@ -17,7 +17,7 @@ public class JobTests : IDisposable
 		"--b\nContent-Type: text/plain\nContent-Disposition: attachment; filename=\"notes.txt\"\n\nnotes\n--b--\n\n";
 	const string PlainMessage = "From dave@example.com Wed Dec  2 11:00:00 2026\n" +
 		"From: Dave <dave@example.com>\nTo: Erin <erin@example.com>\nSubject: Apple pie\n" +
-		"Date: Wed, 2 Dec 2026 11:00:00 +0000\n\nPlain body text.\n\n";
+		"Date: Wed, 2 Dec 2026 11:00:00 +0000\n\nPlain <body> text.\n\n";
 
 	readonly string home = Directory.CreateTempSubdirectory ("msgviewer").FullName;
 	readonly string a, b;
@@ -151,7 +151,7 @@ public class JobTests : IDisposable
 		Assert.Contains ("Tab1Sub: StringValue=\"Zebra report\"", shows [0]);
 		Assert.Contains ("Tab1To: StringValue=\"Bob <bob@example.com>\"", shows [0]);
 		Assert.Contains ("wkweb: Html=\"<p>Hello Bob</p>\"", shows [0]);
-		Assert.Contains ("wkweb: Html=\"Plain body text.", shows [1]);
+		Assert.Contains ("wkweb: Html=\"<pre style=\"white-space: pre-wrap\">Plain &lt;body&gt; text.", shows [1]);
 	}
 
 	[Fact]
