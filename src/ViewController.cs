@@ -289,7 +289,7 @@ namespace MsgViewer
                                     alert.RunModal();
                                 }
                                 FooterLabelText.StringValue = " ";
-                                return;
+                                continue;
                             }
                             Node obj = new Node(file, file, "", (int)NodeType.FILE, (int)Node.checkS.CHECKED);
                             if (obj == null)

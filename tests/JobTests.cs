@@ -80,9 +80,11 @@ public class JobTests : IDisposable
 	public void Add_files_adds_mbox_files_once_and_cancel_adds_nothing ()
 	{
 		var other = Write ("notes.txt", "not a mailbox");
-		var output = Run ($"AddFileClick:\n{a}|{b}|{other}\nAddFileClick:\n{a}\n\nAddFileClick:\n\nshow\n").Output;
+		var c = Write ("c.mbox", PlainMessage);
+		var output = Run ($"AddFileClick:\n{a}|{b}|{other}\nAddFileClick:\n{a}\n\nAddFileClick:\n\nAddFileClick:\n{b}|{c}\nshow\n").Output;
 		Assert.Contains ("NSAlert (Warning) Already Exists: Selected file(s) already exists.", output);
-		Assert.Contains ($"row 1: depth 1, checkbox Off, File.png, {a}\n    row 2: depth 1, checkbox Off, File.png, {b}\n  WaitCursor", output);
+		Assert.Contains ($"row 1: depth 1, checkbox Off, File.png, {a}\n    row 2: depth 1, checkbox Off, File.png, {b}\n" +
+			$"    row 3: depth 1, checkbox Off, File.png, {c}\n  WaitCursor", output);
 	}
 
 	[Fact]
