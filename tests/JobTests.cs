@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 // Each job, run as a user runs it: the built program with events on standard input.
@@ -109,12 +110,13 @@ public class JobTests : IDisposable
 	}
 
 	[Fact]
-	public void Clicking_a_file_loads_its_messages_and_the_root_clears_them ()
+	public async Task Clicking_a_file_loads_its_messages_and_the_root_clears_them ()
 	{
-		var run = System.Threading.Tasks.Task.Run (() => Run ("", $"AddFileClick:\n{a}\nTreeOutlineViewClick: 1\nwait\n", "", "show\nTreeOutlineViewClick: 0\nshow\n"));
-		Thread.Sleep (3000);
+		var run = Task.Run (() => Run ("", $"AddFileClick:\n{a}\nTreeOutlineViewClick: 1\nwait\n", "", "show\nTreeOutlineViewClick: 0\nshow\n"));
+		await Task.Delay (3000);
+		// Loaded, the program has closed the file again: it opens exclusively while the program still runs.
 		using (new FileStream (a, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
-		var shows = Shows (run.Result.Output);
+		var shows = Shows ((await run).Output);
 		Assert.Contains ("FooterLabelText: StringValue=\"Items: 2 / 2\"", shows [0]);
 		Assert.Contains ("row 0: Att.png | Alice Smith <alice@example.com> | Bob <bob@example.com> | Zebra report | 12/01/2026 10:00:00 | 12/01/2026 10:00:00\n" +
 			"    row 1: - | Dave <dave@example.com> | Erin <erin@example.com> | Apple pie | 12/02/2026 11:00:00 | 12/02/2026 11:00:00\n", shows [0]);
