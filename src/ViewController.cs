@@ -600,17 +600,14 @@ namespace MsgViewer
                 string subdir = folder.Remove(0, root.Length + 1);
                 string[] subdirComponents = subdir.Split('/');     /* Array comprising of all subdir components; for e.g. if Parent/sdrive/MBOX, Array size is 3 */
                 int szSubdirComponents = subdirComponents.Length;  /* it would be 3 if Parent/sdrive/MBOX */
-                int found = 0;
                 int i = 0;
                 foundLevel = 0;
                 Node prevNode = null;
                 for (i = 0; i < (szSubdirComponents - 1); i++)
                 {
-                    found = 0;
                     node = node.leaf.FirstOrDefault(n => n.Name == subdirComponents[i]);
                     if (node == null)
                     {
-                        found = 0;
                         break;
                     }
                     else
