@@ -108,8 +108,7 @@ namespace MsgViewer
                 }
                 else
                 {
-                    NSSortDescriptor[] d = tableView.SortDescriptors;
-                    Sort(d[0].Key, d[0].Ascending);
+                    Sort(tableView.SortDescriptors[0].Key, tableView.SortDescriptors[0].Ascending);
                 }
             }
             catch (System.Exception ex)

@@ -52,7 +52,7 @@ namespace MsgViewer
 
             try
             {
-                NSAppearance NSAPD = ((INSAppearanceCustomization)View).GetEffectiveAppearance();
+                NSAppearance NSAPD = View.GetEffectiveAppearance();
                 if (NSAPD.Name == "NSAppearanceNameDarkAqua")
                 {
                     iBKMode = 2;
@@ -1466,7 +1466,7 @@ namespace MsgViewer
                     RPaneTable.ReloadData();
                     return;
                 }
-                Node item = (Node)(NSObject)TreeOutlineView.ItemAtRow(rowIndex);
+                Node item = (Node)TreeOutlineView.ItemAtRow(rowIndex);
                 curSelectedRowName = item.Name;
                 selectedTreeRowStr = item.FullName;
                 Constants.tableDataSourceObj.TableList = new List<Table>();
@@ -1476,7 +1476,7 @@ namespace MsgViewer
                 iTableTreadFlag = 1;
                 var thread = new BackgroundWorker();
                 thread.DoWork += new DoWorkEventHandler(DisplayMsgInTable);
-                thread.RunWorkerAsync((Object)item.FullName);
+                thread.RunWorkerAsync(item.FullName);
             }
 			catch (Exception e)
 			{

@@ -14,7 +14,7 @@ namespace MsgViewer
 		{
 			try {
 				FileStream objFilestream = new FileStream (Environment.GetFolderPath (Environment.SpecialFolder.Desktop) + "/TalsaTix/" + Constants.PRODUCTNAMEDIR + "/" + "SavingLog.txt", FileMode.Append, FileAccess.Write);
-				StreamWriter objStreamWriter = new StreamWriter ((Stream)objFilestream);
+				StreamWriter objStreamWriter = new StreamWriter (objFilestream);
 				objStreamWriter.WriteLine (strMessage);
 				objStreamWriter.Close ();
 				objFilestream.Close ();
@@ -30,7 +30,7 @@ namespace MsgViewer
 				string sNewFilepath = "/TalsaTix/" + Constants.PRODUCTNAMEDIR + "/" + Constants.PRODUCTNAMEDIR + "ErrorLog.txt";
 				sPath = sPath + sNewFilepath;
 				FileStream objFilestream = new FileStream (sPath, FileMode.Append, FileAccess.Write);
-				StreamWriter objStreamWriter = new StreamWriter ((Stream)objFilestream);
+				StreamWriter objStreamWriter = new StreamWriter (objFilestream);
 				objStreamWriter.WriteLine (DateTime.Now.ToString () + " " + strMessage);
 				objStreamWriter.Close ();
 				objFilestream.Close ();

@@ -55,8 +55,7 @@ namespace MsgViewer
 		{
 
 			try{
-			var currS = key;
-			switch (currS) {
+			switch (key) {
 					
 			case "SecondColumn":
 					if (ascending) {
@@ -143,8 +142,7 @@ namespace MsgViewer
 				if (oldDescriptors.Length > 0) {
 					Sort (tableView.SortDescriptors [0].Key, tableView.SortDescriptors [0].Ascending);
 				} else {
-					var abc = tableView.SortDescriptors;
-					Sort (abc [0].Key, abc [0].Ascending);
+					Sort (tableView.SortDescriptors [0].Key, tableView.SortDescriptors [0].Ascending);
 				}
 			}
 			catch(Exception ex)

@@ -86,8 +86,7 @@ namespace MsgViewer
 			try {
 				if (item == null)
 					return tdsNode;
-				NSObject obj = (item as Node).NodeList [(int)childIndex];
-				return (obj as Node);
+				return (item as Node).NodeList [(int)childIndex];
 			} catch (Exception ex) {
 				string strMessage = string.Format ("{0} exception caught", ex);
 				Log.WriteErrorLog (" " + strMessage + " in T2TDS.GetChild");

@@ -50,11 +50,10 @@ namespace MsgViewer
 		public int CheckChildCheckBoxState (Node node, int state)
 		{
 			try {
-				var checkState = state;
 				var result = 0;
 				if (node.HasChildren) {
 					foreach (var n in node.leaf) {
-						if (checkState != n.State) {
+						if (state != n.State) {
 							result = 1;
 							break;
 						}
@@ -118,9 +117,6 @@ namespace MsgViewer
 				view.TextField.ToolTip = NodeObj.Name;
 				try {
 					checkbox.Activated += delegate (object sender, EventArgs e) {
-						
-						var button = (NSButton)sender;
-						
 						int nextState = 0;
 						int nextState1 = 0;
 						//if level is 0
