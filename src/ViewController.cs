@@ -52,13 +52,13 @@ namespace MsgViewer
 
             try
             {
-                NSAppearance NSAPD = View.GetEffectiveAppearance();
-                if (NSAPD.Name == "NSAppearanceNameDarkAqua")
+                NSAppearance appearance = View.GetEffectiveAppearance();
+                if (appearance.Name == "NSAppearanceNameDarkAqua")
                 {
                     iBKMode = 2;
                     Constants.iBKModeG = 2;
                 }
-                if (NSAPD.Name == "NSAppearanceNameAqua")
+                if (appearance.Name == "NSAppearanceNameAqua")
                 {
                     iBKMode = 1;
                     Constants.iBKModeG = 1;
@@ -1327,18 +1327,18 @@ namespace MsgViewer
                     return;
                 }
 
-                string col1Txt = Constants.tableDataSourceObj.TableList[row].SecondColumn; //From
-                string col2Txt = Constants.tableDataSourceObj.TableList[row].ThirdColumn;  //To
-                string col3Txt = Constants.tableDataSourceObj.TableList[row].ForthColumn;  //Subject
-                string col6Txt = Constants.tableDataSourceObj.TableList[row].SixthColumn;  //Date
-                Tab1From.StringValue = col1Txt;
-                Tab1From.ToolTip = col1Txt;
-                Tab1To.StringValue = col2Txt;
-                Tab1To.ToolTip = col2Txt;
-                Tab1Sub.StringValue = col3Txt;
-                Tab1Sub.ToolTip = col3Txt;
-                Tab1Date.StringValue = col6Txt;
-                Tab1Date.ToolTip = col6Txt; 
+                string fromTxt = Constants.tableDataSourceObj.TableList[row].SecondColumn; //From
+                string toTxt = Constants.tableDataSourceObj.TableList[row].ThirdColumn;  //To
+                string subjectTxt = Constants.tableDataSourceObj.TableList[row].ForthColumn;  //Subject
+                string dateTxt = Constants.tableDataSourceObj.TableList[row].SixthColumn;  //Date
+                Tab1From.StringValue = fromTxt;
+                Tab1From.ToolTip = fromTxt;
+                Tab1To.StringValue = toTxt;
+                Tab1To.ToolTip = toTxt;
+                Tab1Sub.StringValue = subjectTxt;
+                Tab1Sub.ToolTip = subjectTxt;
+                Tab1Date.StringValue = dateTxt;
+                Tab1Date.ToolTip = dateTxt; 
                 Tab1Cc.StringValue = " ";
                 Tab1Bcc.StringValue = " ";
 

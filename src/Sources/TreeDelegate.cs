@@ -118,46 +118,46 @@ namespace MsgViewer
 				try {
 					checkbox.Activated += delegate (object sender, EventArgs e) {
 						int nextState = 0;
-						int nextState1 = 0;
+						int nextChildState = 0;
 						//if level is 0
 						if (NodeObj.Parent == null) {
 							if (NodeObj.State == 1) {
 								NodeObj.State = 2;
 								nextState = 2;
-								nextState1 = 2;
+								nextChildState = 2;
 							} else if (NodeObj.State == 2) {
 								NodeObj.State = 1;
 								nextState = 1;	
-								nextState1 = 1;	
+								nextChildState = 1;	
 							} else {
 								NodeObj.State = 1;
 								nextState = 1;
-								nextState1 = 1;
+								nextChildState = 1;
 							}
 						} else {
 						//for other levels
 							if (NodeObj.State == 1) {
 								NodeObj.State = 2;
 								nextState = 2;
-								nextState1 = 2;
+								nextChildState = 2;
 							} else if (NodeObj.State == 2) {
 								if (NodeObj.HasChildren) {
 									NodeObj.State = 3;
 									nextState = 3;
-									nextState1 = 1;
+									nextChildState = 1;
 								} else {
 									NodeObj.State = 1;
 									nextState = 1;
-									nextState1 = 1;
+									nextChildState = 1;
 								}
 							} else {
 								NodeObj.State = 1;
 								nextState = 1;
-								nextState1 = 1;
+								nextChildState = 1;
 							}
 
 						}
-						ShowAllNodes (NodeObj, nextState1);
+						ShowAllNodes (NodeObj, nextChildState);
                         ShowAllParent(NodeObj.Parent, nextState);
 						             
 						outlineView.ReloadData();
