@@ -106,7 +106,7 @@ namespace MsgViewer
         {
             nodeTree = new Node("Desktop", "DesktopRoot", "", 0, 1);
             nodeTree.Parent = null;
-            nodeTree.State = (int)Node.checkS.CHECKED;
+            nodeTree.State = (int)Node.CheckState.CHECKED;
             iTableTreadFlag = 0;
             stopFlag = 0;
             deleteFlag = 0;
@@ -291,14 +291,14 @@ namespace MsgViewer
                                 FooterLabelText.StringValue = " ";
                                 continue;
                             }
-                            Node obj = new Node(file, file, "", (int)NodeType.FILE, (int)Node.checkS.CHECKED);
+                            Node obj = new Node(file, file, "", (int)NodeType.FILE, (int)Node.CheckState.CHECKED);
                             if (obj == null)
                             {
                                 Log.WriteErrorLog("obj is Null in VC.AF03");
                             }
                             else
                             {
-                                obj.State = (int)Node.checkS.CHECKED;
+                                obj.State = (int)Node.CheckState.CHECKED;
                                 obj.Parent = nodeTree;
                                 nodeTree.NodeList.Add(obj);
                                 inputList.Add(file);
@@ -362,7 +362,7 @@ namespace MsgViewer
                             }
                             else
                             {
-                                nodeNew.State = (int)Node.checkS.CHECKED;
+                                nodeNew.State = (int)Node.CheckState.CHECKED;
                                 nodeNew.Parent = node;
                             }
                             FolderInfo fl = folderInfo.GetSubFolder(item.DisplayName);
@@ -658,7 +658,7 @@ namespace MsgViewer
                 {
                     string path = url.Path;
                     IEnumerable<string> mbox_files = Directory.EnumerateFiles(path, "*.*", SearchOption.AllDirectories);
-                    Node firstNode = new Node(path, path, "", (int)NodeType.FOLDER, (int)Node.checkS.CHECKED);
+                    Node firstNode = new Node(path, path, "", (int)NodeType.FOLDER, (int)Node.CheckState.CHECKED);
                     if (firstNode == null)
                     {
                         var alert = new NSAlert()
@@ -677,7 +677,7 @@ namespace MsgViewer
                     else
                     {
                         firstNode.Parent = nodeTree;
-                        firstNode.State = (int)Node.checkS.CHECKED;
+                        firstNode.State = (int)Node.CheckState.CHECKED;
                         nodeTree.NodeList.Add(firstNode);
                     }
                     Node node1 = firstNode;
@@ -705,7 +705,7 @@ namespace MsgViewer
                                 node2 = firstNode;
                                 for (i = foundLevel; i < (szSubdirComponents - 1); i++)
                                 {
-                                    node2 = new Node(subdirInfo[i], subdirInfo[i], "", (int)NodeType.FOLDER, (int)Node.checkS.CHECKED);
+                                    node2 = new Node(subdirInfo[i], subdirInfo[i], "", (int)NodeType.FOLDER, (int)Node.CheckState.CHECKED);
                                     if (node2 == null)
                                     {
                                         var alert = new NSAlert()
@@ -723,7 +723,7 @@ namespace MsgViewer
                                     }
                                     else
                                     {
-                                        node2.State = (int)Node.checkS.CHECKED;
+                                        node2.State = (int)Node.CheckState.CHECKED;
                                         node2.Parent = firstNode;
                                         firstNode.NodeList.Add(node2);
                                     }
@@ -738,7 +738,7 @@ namespace MsgViewer
                                 {
                                     if (subdirElement == finfo.Name)
                                         break;
-                                    node2 = new Node(subdirElement, subdirElement, " ", (int)NodeType.FOLDER, (int)Node.checkS.CHECKED);
+                                    node2 = new Node(subdirElement, subdirElement, " ", (int)NodeType.FOLDER, (int)Node.CheckState.CHECKED);
                                     if (node2 == null)
                                     {
                                         var alert = new NSAlert()
@@ -756,7 +756,7 @@ namespace MsgViewer
                                     }
                                     else
                                     {
-                                        node2.State = (int)Node.checkS.CHECKED;
+                                        node2.State = (int)Node.CheckState.CHECKED;
                                         node2.Parent = firstNode;
                                         firstNode.NodeList.Add(node2);
                                     }
@@ -781,7 +781,7 @@ namespace MsgViewer
                             }
                             else
                             {
-                                node3.State = (int)Node.checkS.CHECKED;
+                                node3.State = (int)Node.CheckState.CHECKED;
                                 node3.Parent = node2;
                                 node2.NodeList.Add(node3);
                                 BeginInvokeOnMainThread(() => { RefreshTree(); });
@@ -824,7 +824,7 @@ namespace MsgViewer
 
                 foreach (var item in arySubFolders) //Read each Sub-Folders
                 {
-                    Node childNode = new Node(new DirectoryInfo(item).Name, item, "", (int)NodeType.FOLDER, (int)Node.checkS.CHECKED);
+                    Node childNode = new Node(new DirectoryInfo(item).Name, item, "", (int)NodeType.FOLDER, (int)Node.CheckState.CHECKED);
                     if (childNode == null)
                     {
                         Log.WriteErrorLog(" Memory allocation error in VC.ASD01 for " + item);
@@ -832,21 +832,21 @@ namespace MsgViewer
                     }
                     else
                     {
-                        childNode.State = (int)Node.checkS.CHECKED;
+                        childNode.State = (int)Node.CheckState.CHECKED;
                         childNode.Parent = nn;
                     }
 
 
                     foreach (var file in Directory.EnumerateFiles(dir, "*.mbox"))
                     {
-                        Node obj = new Node(file, file, "", (int)NodeType.FILE, (int)Node.checkS.CHECKED);
+                        Node obj = new Node(file, file, "", (int)NodeType.FILE, (int)Node.CheckState.CHECKED);
                         if (obj == null)
                         {
                             Log.WriteErrorLog("obj is Null in VC.AF03");
                         }
                         else
                         {
-                            obj.State = (int)Node.checkS.CHECKED;
+                            obj.State = (int)Node.CheckState.CHECKED;
                             obj.Parent = childNode;
                             PersonalStorage pst = null;
                             FolderInfo folderInfo = null;
@@ -877,7 +877,7 @@ namespace MsgViewer
                                 }
                                 else
                                 {
-                                    dataNode.State = (int)Node.checkS.CHECKED;
+                                    dataNode.State = (int)Node.CheckState.CHECKED;
                                     dataNode.Parent = childNode;
                                     childNode.leaf.Add(dataNode);
                                 }
@@ -1185,10 +1185,10 @@ namespace MsgViewer
         {
             try
             {
-                if (node.State == (int)Node.checkS.HALFCHECKED)
+                if (node.State == (int)Node.CheckState.HALFCHECKED)
                 {
                     removeFlag++;
-                    if (node.State == (int)Node.checkS.HALFCHECKED && node.FullName != "DesktopRoot")
+                    if (node.State == (int)Node.CheckState.HALFCHECKED && node.FullName != "DesktopRoot")
                     {
                         int i = 0;
                         if (removeList.Count > 0)
@@ -1197,10 +1197,10 @@ namespace MsgViewer
                         }
                         foreach (Node n in node.Parent.leaf)
                         {
-                            if (n.State == (int)Node.checkS.HALFCHECKED)
+                            if (n.State == (int)Node.CheckState.HALFCHECKED)
                             {
                                 removeFlag++;
-                                if (n.State == (int)Node.checkS.HALFCHECKED && node.Name == n.Name)
+                                if (n.State == (int)Node.CheckState.HALFCHECKED && node.Name == n.Name)
                                 {
                                     if (node.Name == curSelectedRowName)
                                     {
@@ -1239,7 +1239,7 @@ namespace MsgViewer
         {
             try
             {
-                node.State = (int)Node.checkS.CHECKED;
+                node.State = (int)Node.CheckState.CHECKED;
                 if (node.HasChildren)
                 {
                     foreach (Node n in node.leaf)

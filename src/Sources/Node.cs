@@ -10,7 +10,7 @@ namespace MsgViewer
 
 	public class Node : NSObject
 	{
-		public enum checkS { CHECKED = 1, HALFCHECKED = 2 }
+		public enum CheckState { CHECKED = 1, HALFCHECKED = 2 }
 		public Node Parent;
         public string Name { get; set; }
 		public string FullName { get; set; }
