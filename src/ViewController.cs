@@ -104,7 +104,7 @@ namespace MsgViewer
 
         public override void ViewDidLoad()
         {
-            nodeTree = new Node("Desktop", "DesktopRoot", "", 0, 1);
+            nodeTree = new Node("Desktop", "DesktopRoot", "", 0, (int)Node.CheckState.CHECKED);
             nodeTree.Parent = null;
             nodeTree.State = (int)Node.CheckState.CHECKED;
             iTableTreadFlag = 0;

@@ -181,9 +181,9 @@ namespace MsgViewer
 					
 					if (NodeObj.itemFlag == 0) {
 						imgname = "Root.png";
-					} else if (NodeObj.itemFlag == 1) {
+					} else if (NodeObj.itemFlag == (int)NodeType.FOLDER) {
 						imgname = "Folder.png";
-					} else if (NodeObj.itemFlag == 2) {
+					} else if (NodeObj.itemFlag == (int)NodeType.FILE) {
 						imgname = "File.png";
 					} else if (NodeObj.Name.ToLower ().Trim ().Contains ("address book") || 
                                NodeObj.Name.ToLower ().Trim ().Contains ("contacts") ||
