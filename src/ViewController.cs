@@ -28,7 +28,7 @@ namespace MsgViewer
 		NSStoryboard storyboard;
 		NSViewController controller;
 		NSWindow window;
-		NSUrl[] nSArrays;
+		NSUrl[] folderUrls;
 		int removeFlag;
 		int curMsgCount;
 		int iTableTreadFlag;
@@ -493,8 +493,8 @@ namespace MsgViewer
                 {
                     ShowProgressBar();
                     FooterLabelText.StringValue = "Loading...";
-                    nSArrays = dlg.Urls;
-                    if (nSArrays.Length == 0)
+                    folderUrls = dlg.Urls;
+                    if (folderUrls.Length == 0)
                     {
                         Log.WriteErrorLog("dlg.Urls size is 0 in VC.AFOL02");
                         var alert1 = new NSAlert()
@@ -654,7 +654,7 @@ namespace MsgViewer
         {
             try
             {
-                foreach (NSUrl url in nSArrays)
+                foreach (NSUrl url in folderUrls)
                 {
                     string path = url.Path;
                     IEnumerable<string> mbox_files = Directory.EnumerateFiles(path, "*.*", SearchOption.AllDirectories);
