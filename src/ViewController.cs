@@ -1036,7 +1036,6 @@ namespace MsgViewer
                     if (msg != null)
                         msg.BodyEncoding = Encoding.UTF8;
                 }
-                MboxIn?.Dispose();
                 iTableTreadFlag = 0;
                 stopFlag = 0;
                 BeginInvokeOnMainThread(() => { UpdateTotCountFooterLabel(); });
@@ -1045,13 +1044,16 @@ namespace MsgViewer
             }
             catch (Exception e)
             {
-                MboxIn?.Dispose();
                 iTableTreadFlag = 0;
                 BeginInvokeOnMainThread(() => { HideProgressBar(); });
                 string log = $"{e} exception caught";
                 Log.WriteErrorLog(" " + log + " in VC.DMIT05");
                 BeginInvokeOnMainThread(() => { DisableStopButton(); });
                 BeginInvokeOnMainThread(() => { ResetFooterStatus(); });
+            }
+            finally
+            {
+                MboxIn?.Dispose();
             }
         }
 
